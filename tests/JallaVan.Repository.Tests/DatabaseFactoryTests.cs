@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using JallaVan.Repository.Managers;
-using Microsoft.Extensions.Configuration;
 using Oracle.ManagedDataAccess.Client;
 using Xunit;
 
@@ -11,21 +9,10 @@ namespace JallaVan.Repository.Tests
     [Collection("DataWorker")]
     public class DatabaseFactoryTests
     {
-        static IConfiguration Settings(string name, string database)
-        {
-            return new ConfigurationBuilder()
-                .AddInMemoryCollection(new Dictionary<string, string>
-                {
-                    ["ConnectionStrings:Name"] = name,
-                    ["ConnectionStrings:Database"] = database
-                })
-                .Build();
-        }
-
         [Fact]
         public void TheOracleClassNamedInSettingsBindsItsCommandsByName()
         {
-            new DataWorker(Settings("JallaVan.Repository.Managers.OracleDatabase", "Data Source=localhost/XE"));
+            new DataWorker(StandIn.Settings("JallaVan.Repository.Managers.OracleDatabase", "Data Source=localhost/XE"));
 
             var command = (OracleCommand)DataWorker.database.CreateCommand("SELECT :a, :a FROM DUAL", new OracleConnection());
 
@@ -39,7 +26,7 @@ namespace JallaVan.Repository.Tests
         [InlineData("No.Such.Database", "Host=127.0.0.1", "Error instantiating database No.Such.Database. ")]
         public void ASettingMissingOrNamingNoTypeFails(string name, string database, string message)
         {
-            Exception ex = Assert.Throws<Exception>(() => new DataWorker(Settings(name, database)));
+            Exception ex = Assert.Throws<Exception>(() => new DataWorker(StandIn.Settings(name, database)));
 
             Assert.StartsWith(message, ex.Message);
         }

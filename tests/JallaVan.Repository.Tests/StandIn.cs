@@ -14,13 +14,18 @@ namespace JallaVan.Repository.Tests
     {
         const string ConnectionString = "Host=127.0.0.1;Port=55432;Username=postgres;Database=postgres";
 
-        public static readonly IConfiguration Config = new ConfigurationBuilder()
-            .AddInMemoryCollection(new Dictionary<string, string>
-            {
-                ["ConnectionStrings:Name"] = "JallaVan.Repository.Stubs.PostgreSqlDatabase, JallaVan.Repository.Stubs",
-                ["ConnectionStrings:Database"] = ConnectionString
-            })
-            .Build();
+        public static readonly IConfiguration Config = Settings("JallaVan.Repository.Stubs.PostgreSqlDatabase, JallaVan.Repository.Stubs", ConnectionString);
+
+        public static IConfiguration Settings(string name, string database)
+        {
+            return new ConfigurationBuilder()
+                .AddInMemoryCollection(new Dictionary<string, string>
+                {
+                    ["ConnectionStrings:Name"] = name,
+                    ["ConnectionStrings:Database"] = database
+                })
+                .Build();
+        }
 
         public static List<Dictionary<string, object>> Query(string sql, object values = null)
         {
