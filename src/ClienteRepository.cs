@@ -52,7 +52,7 @@ namespace JallaVan.Repository
             {
                 // COALESCE gives customers that never came from a device their ERP id as the guid,
                 // so every row has a value the device can use as a key.
-                string sql = $@"SELECT cli.*, COALESCE (tabcli.guidCliente,cli.idCliente) guidCliente FROM ADDVWCLIENTES cli LEFT JOIN ADDCLIENTES tabcli ON tabcli.idCliente = cli.idCliente WHERE 1 = 1 ";
+                string sql = $@"SELECT cli.*, COALESCE (tabcli.guidCliente,cli.idCliente) guidCliente FROM ADDVWCLIENTES cli LEFT JOIN (SELECT idCliente, MIN(guidCliente) guidCliente FROM ADDCLIENTES GROUP BY idCliente) tabcli ON tabcli.idCliente = cli.idCliente WHERE 1 = 1 ";
                 // The filter is strictly greater than, so a row changed at exactly the last sync
                 // instant is not returned again. DateTime.MinValue means full load with no date
                 // filter.
@@ -162,7 +162,7 @@ namespace JallaVan.Repository
                 // The inner join to the customer view both applies the representative rule and
                 // drops addresses whose customer is not in that view. The two COALESCE calls fall
                 // back to ERP ids when no device-created row exists.
-                string sql = $@"SELECT cliend.*, COALESCE (tabcliend.guidEndereco,cliend.idEndereco) guidEndereco, COALESCE (tabcliend.guidCliente,cliend.idCliente) guidCliente FROM ADDVWCLIENTESXENDERECOS cliend INNER JOIN ADDVWCLIENTES cli ON cli.idCliente = cliend.idCliente LEFT JOIN ADDCLIENTESXENDERECOS tabcliend ON tabcliend.idEndereco = cliend.idEndereco WHERE 1 = 1 ";
+                string sql = $@"SELECT cliend.*, COALESCE (tabcliend.guidEndereco,cliend.idEndereco) guidEndereco, COALESCE (tabcliend.guidCliente,cliend.idCliente) guidCliente FROM ADDVWCLIENTESXENDERECOS cliend INNER JOIN ADDVWCLIENTES cli ON cli.idCliente = cliend.idCliente LEFT JOIN (SELECT idEndereco, MIN(guidEndereco) guidEndereco, MIN(guidCliente) guidCliente FROM ADDCLIENTESXENDERECOS GROUP BY idEndereco) tabcliend ON tabcliend.idEndereco = cliend.idEndereco WHERE 1 = 1 ";
                 if (dataSincronizacao > DateTime.MinValue) { sql = $@"{sql} AND cliend.dataAlteracao > TO_DATE({database.ParameterPrefix}dataAlteracao,'DD/MM/YYYY HH24:MI:SS') "; }
                 if (idCliente != null && idCliente != "") { sql = $@"{sql} AND cliend.idCliente = {database.ParameterPrefix}idCliente "; }
                 if (idEndereco != null && idEndereco != "") { sql = $@"{sql} AND cliend.idEndereco = {database.ParameterPrefix}idEndereco "; }

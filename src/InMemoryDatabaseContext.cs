@@ -4,7 +4,8 @@ using System.Collections.Generic;
 namespace JallaVan.Repository
 {
     /// <summary>
-    /// One shared holder of all in-memory data; no locking, nothing persisted.
+    /// One shared holder of all in-memory data, nothing persisted. UsuarioRepository locks
+    /// RefreshTokens while it reads or changes it.
     /// </summary>
     public class InMemoryDatabaseContext
     {

@@ -33,7 +33,7 @@ namespace JallaVan.Repository
                                                 WHERE usu.ativo = 1 
                                                   AND perusu.ativo = 1 
                                                   AND UPPER(usu.login)  = UPPER({0}login)
-                                                  AND UPPER(usu.senha)  = UPPER({0}senha) ", database.ParameterPrefix);
+                                                  AND usu.senha  = {0}senha ", database.ParameterPrefix);
 
                 using (IDbCommand comm = database.CreateCommand(sql, conn))
                 {
@@ -74,21 +74,28 @@ namespace JallaVan.Repository
 
         public async Task<RefreshToken> GetRefreshToken(string refreshToken)
         {
-            var token = _context.RefreshTokens.FirstOrDefault(x => x.Token.Equals(refreshToken));
+            RefreshToken token;
+            lock (_context.RefreshTokens)
+            {
+                token = _context.RefreshTokens.FirstOrDefault(x => x.Token.Equals(refreshToken));
+            }
 
             return await Task.FromResult(token);
         }
 
         public async Task SaveRefreshToken(RefreshToken refreshToken)
         {
-            var existingToken = _context.RefreshTokens.FirstOrDefault(x => x.Username.Equals(refreshToken.Username));
-
-            if (existingToken != null)
+            lock (_context.RefreshTokens)
             {
-                _context.RefreshTokens.Remove(existingToken);
-            }
+                var existingToken = _context.RefreshTokens.FirstOrDefault(x => x.Username.Equals(refreshToken.Username));
 
-            _context.RefreshTokens.Add(refreshToken);
+                if (existingToken != null)
+                {
+                    _context.RefreshTokens.Remove(existingToken);
+                }
+
+                _context.RefreshTokens.Add(refreshToken);
+            }
 
             await Task.CompletedTask;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using JallaVan.Application.Core;
 using JallaVan.Application.Models;
@@ -79,11 +80,12 @@ namespace JallaVan.Repository.Tests
         {
             var repository = new UsuarioRepository(StandIn.Config, new InMemoryDatabaseContext());
 
-            Usuario ana = await repository.AutenticacaoUsuario("  ANA ", " segredo ");
+            Usuario ana = await repository.AutenticacaoUsuario("  ANA ", " Segredo ");
 
             Assert.Equal(("U1", "R1", "Rep Um", "N"), (ana.IdUsuario, ana.IdRepresentante, ana.NomeRepresentante, ana.ExibirClientesGeral));
             Assert.Equal("S", (await repository.AutenticacaoUsuario("bia", "Senha2")).ExibirClientesGeral);
             Assert.Null(await repository.AutenticacaoUsuario("ana", "errada"));
+            Assert.Null(await repository.AutenticacaoUsuario("ana", "segredo"));
             Assert.Null(await repository.AutenticacaoUsuario("caio", "Senha3"));
             Assert.Null(await repository.AutenticacaoUsuario("duda", "Senha4"));
         }
@@ -114,12 +116,22 @@ namespace JallaVan.Repository.Tests
             Assert.Null(await repository.GetRefreshToken("t1"));
             Assert.Same(second, await repository.GetRefreshToken("t2"));
             Assert.Equal("bia", (await repository.GetRefreshToken("t3")).Username);
+
+            // Requests save tokens at the same time through the one shared context.
+            await Task.WhenAll(Enumerable.Range(0, 4).Select(n => Task.Factory.StartNew(() =>
+            {
+                for (int i = 0; i < 50000; i++) { repository.SaveRefreshToken(new RefreshToken { Token = n + "-" + i, Username = "u" + i % 10 }).Wait(); }
+            }, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default)));
+            Assert.Equal(12, context.RefreshTokens.Count);
+            Assert.Equal(12, context.RefreshTokens.Select(t => t.Username).Distinct().Count());
         }
 
         [Fact]
         public async Task GetClienteGivesTheCustomersTheUserMaySee()
         {
             var repository = ClienteRepository("N");
+            // Another user's device saved C1 too, under its own guid.
+            StandIn.Insert("ADDCLIENTES", new { idUsuario = "U2", guidCliente = "G-C1-U2", idCliente = "C1" });
 
             List<Cliente> clientes = await repository.GetCliente(DateTime.MinValue, null, null);
 
@@ -135,6 +147,9 @@ namespace JallaVan.Repository.Tests
         public async Task GetClienteEnderecoGivesTheAddressesOfCustomersTheUserMaySee()
         {
             var repository = ClienteRepository("N");
+            // Two users' devices saved address E1.
+            StandIn.Insert("ADDCLIENTESXENDERECOS", new { idUsuario = "U1", guidEndereco = "G-E1", idEndereco = "E1", guidCliente = "G-C1" });
+            StandIn.Insert("ADDCLIENTESXENDERECOS", new { idUsuario = "U2", guidEndereco = "G-E1-U2", idEndereco = "E1", guidCliente = "G-C1-U2" });
 
             Assert.Equal(new[] { "E1", "E2" }, Ids(await repository.GetClienteEndereco(DateTime.MinValue, null, null), e => e.IdEndereco));
             Assert.Equal(new[] { "E2" }, Ids(await repository.GetClienteEndereco(DateTime.MinValue, "C2", null), e => e.IdEndereco));
