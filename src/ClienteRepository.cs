@@ -19,7 +19,7 @@ namespace JallaVan.Repository
     /// </summary>
     public class ClienteRepository : DataWorker, IClienteRepository
     {
-        #region Properies
+        #region Fields
 
         readonly string idUsuario;
         readonly string idRepresentante;

@@ -42,8 +42,8 @@ namespace JallaVan.Repository.Managers
             try
             {
                 Type classEntity = Type.GetType(_connectionSettings.Name);
-                var contructor = classEntity.GetConstructor(new Type[0]);
-                var classInstance = (Database)contructor.Invoke(null);
+                var constructor = classEntity.GetConstructor(new Type[0]);
+                var classInstance = (Database)constructor.Invoke(null);
                 classInstance.ConnectionString = _connectionSettings.Database;
 
                 return classInstance;
